@@ -289,13 +289,13 @@ namespace HAD
             // when bLancementValLog is true.
             if (sVal == "FicLigErrLog")
             {
-                Etapes.Traitement aTraitement = new HAD.Etapes.Traitement();
+                Etapes.Traitement aTraitement = new Etapes.Traitement();
                 aTraitement.AfficheLog(sVal);
             }
 
             if (bLancementValLog == true)
             {
-                HAD.Etapes.Traitement aTraitement = new HAD.Etapes.Traitement();
+                Etapes.Traitement aTraitement = new Etapes.Traitement();
                 aTraitement.AfficheLog(sVal);
             }
             else
