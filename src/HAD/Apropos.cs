@@ -326,7 +326,7 @@ namespace HAD
 			lkSite.Links[lkSite.Links.IndexOf(e.Link)].Visited = true;
 			
 			// Afficher le lien
-			System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+			Utilite.Util.Ouvre(e.Link.LinkData.ToString());
 		}
 		private void lkSupport_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
@@ -334,7 +334,7 @@ namespace HAD
 			lkSupport.Links[lkSupport.Links.IndexOf(e.Link)].Visited = true;
 			
 			// Afficher le lien
-			System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+			Utilite.Util.Ouvre(e.Link.LinkData.ToString());
 		}
 		private void lkDemo_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
@@ -342,7 +342,7 @@ namespace HAD
 			lkDemo.Links[lkDemo.Links.IndexOf(e.Link)].Visited = true;
 			
 			// Afficher le lien
-			System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+			Utilite.Util.Ouvre(e.Link.LinkData.ToString());
 		}
 
 

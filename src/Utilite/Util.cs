@@ -235,7 +235,7 @@ namespace Utilite
                 {
                     // Opens the file with its associated application, so the outcome depends on
                     // the shell association for the extension.
-                    System.Diagnostics.Process.Start(sVarFic);
+                    Ouvre(new FileInfo(sVarFic).FullName);
                 }
                 else
                 {
@@ -250,6 +250,15 @@ namespace Utilite
             }
         }
 
+
+        // Ouvre un fichier ou une adresse avec l'application associée : hors de Windows, par xdg-open
+        public static void Ouvre(string sCible)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start("xdg-open", "\"" + sCible + "\"");
+            else
+                System.Diagnostics.Process.Start(sCible);
+        }
 
         public static void SuppressionFichiersTemporaires(string sPath)
         {
