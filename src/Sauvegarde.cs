@@ -31,7 +31,7 @@ public class Sauvegarde : QUATEVIAZipLib64
 		{
 			get
 			{
-				return "toto";
+				return System.Windows.Forms.Application.StartupPath + Constantes.Repertoires.wks + Constantes.Fichiers.ctlVersionSignature;
 			}
 		}
 		/// <summary>

@@ -867,9 +867,9 @@ namespace Etapes
                 return -1;
             }
 
-            // Zero blocking records gives -1, the same value as an exception. Otherwise the count
+            // Any blocking record gives -1, the same value as an exception. Otherwise the count
             // of non-blocking records is returned.
-            if (u_nbeBloq == 0)
+            if (u_nbeBloq != 0)
             {
                 return -1;
             }

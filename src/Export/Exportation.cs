@@ -54,7 +54,7 @@ namespace Export
         /// </summary>
         public string sNomExp
         {
-            get { return "toto"; }
+            get { return NomExp; }
         }
 
         /// <summary>

@@ -285,15 +285,13 @@ namespace HAD
         public static void LogClick(string sVal, bool bLancementValLog)
         {
 
-            // For "FicLigErrLog" the log is shown here and then may be shown a second time below
-            // when bLancementValLog is true.
+            // The "FicLigErrLog" log is shown whether or not a treatment was launched.
             if (sVal == "FicLigErrLog")
             {
                 Etapes.Traitement aTraitement = new Etapes.Traitement();
                 aTraitement.AfficheLog(sVal);
             }
-
-            if (bLancementValLog == true)
+            else if (bLancementValLog == true)
             {
                 Etapes.Traitement aTraitement = new Etapes.Traitement();
                 aTraitement.AfficheLog(sVal);
