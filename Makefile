@@ -4,6 +4,8 @@ NATIFS := $(APP)/libkernel32.so $(APP)/trific.dll $(APP)/librapss.dll $(APP)/eta
 # Noms de la liste de Traitement.CalculSignature qu'aucun code n'appelle : fichiers vides.
 VIDES := $(addprefix $(APP)/,atihutils.dll ATIHZipLib64.dll crcmagic.dll sortsol.dll)
 export MONO_IOMAP := all
+# Encoding.Default de Mono suit la locale : sans locale UTF-8, les accents seraient perdus.
+export LANG ?= C.UTF-8
 
 .PHONY: all gere test run
 all: gere $(NATIFS) $(VIDES)
