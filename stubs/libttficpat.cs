@@ -62,7 +62,10 @@ namespace QUATEVIA.API.PP.GENRSA
             {
                 sejour = LitFormat(fichierFmt)["NOSEJ"];
                 foreach (string ligne in File.ReadAllLines(Path.Combine(repSortie, tableCorrespondance), Encoding.Default))
-                    table[ligne.Split(';')[0]] = ligne.Split(';')[1];
+                {
+                    string[] zones = ligne.Split(';');
+                    table[zones[0]] = zones[1];
+                }
                 lignes = File.ReadAllLines(fichierMed, Encoding.Default);
             }
             catch
