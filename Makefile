@@ -6,6 +6,8 @@ VIDES := $(addprefix $(APP)/,atihutils.dll ATIHZipLib64.dll crcmagic.dll sortsol
 export MONO_IOMAP := all
 # Encoding.Default de Mono suit la locale : sans locale UTF-8, les accents seraient perdus.
 export LANG ?= C.UTF-8
+# Tahoma et Microsoft Sans Serif, que les fenêtres nomment, viennent de fonts-wine (fonts.conf).
+export FONTCONFIG_FILE := $(CURDIR)/fonts.conf
 
 .PHONY: all gere test run
 all: gere $(NATIFS) $(VIDES)
