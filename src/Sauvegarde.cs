@@ -178,32 +178,32 @@ public class Sauvegarde : QUATEVIAZipLib64
 				Directory.CreateDirectory( sTmpDir );
 			}
 
-			//---------
-			// Copie les archives dans le répertoire temporaire "temp2"
-			//---------
-			for ( int i=0; i<stabBorder.Count; i++)
-			{
-				// Découpe le fullname et ne récupère que le nom
-				// du fichier
-				string[] sFile = stabBorder[i].ToString().Split( '\\' );
-				string sNom = sFile[sFile.Length-1];
-
-				// Ne pas ajouter le fichier d'erreur
-				if (!((sNom.EndsWith(".err.txt")) || (sNom.EndsWith(".dif.txt")) || (sNom.EndsWith(".log.txt"))))
-				{
-					// No overwrite is allowed here, and this copy is outside the try: a name
-					// present in both lists throws before any cleanup.
-					File.Copy( stabBorder[i].ToString(), sTmpDir+"\\"+sNom );
-				}
-			}
-
-			//---------
-			// Calcule le CRC à partir de tous les fichiers du répertoire temporaire
-			//---------
-			string[] sTabBorder = Directory.GetFiles( sTmpDir );
-
 			try
 			{
+				//---------
+				// Copie les archives dans le répertoire temporaire "temp2"
+				//---------
+				for ( int i=0; i<stabBorder.Count; i++)
+				{
+					// Découpe le fullname et ne récupère que le nom
+					// du fichier
+					string[] sFile = stabBorder[i].ToString().Split( '\\' );
+					string sNom = sFile[sFile.Length-1];
+
+					// Ne pas ajouter le fichier d'erreur
+					if (!((sNom.EndsWith(".err.txt")) || (sNom.EndsWith(".dif.txt")) || (sNom.EndsWith(".log.txt"))))
+					{
+						// No overwrite is allowed here: a name present in both lists, or left there
+						// by an earlier run, throws, and the finally below still cleans up.
+						File.Copy( stabBorder[i].ToString(), sTmpDir+"\\"+sNom );
+					}
+				}
+
+				//---------
+				// Calcule le CRC à partir de tous les fichiers du répertoire temporaire
+				//---------
+				string[] sTabBorder = Directory.GetFiles( sTmpDir );
+
 				Etapes.Traitement.signatureDatim =  ControlIntegrite.CalculVersion( sTabBorder );
 				string CNAM = Routines.CalcCtlCNAM();
 
