@@ -100,13 +100,15 @@ namespace Etapes
         /// </summary>
         public bool ControleFormatFichierRPSS(string sPathFicRPSS)
         {
+            StreamReader oSTR = null;
             bool retour;
             try
             {
-                StreamReader oSTR = new StreamReader(sPathFicRPSS, Encoding.Default);
+                oSTR = new StreamReader(sPathFicRPSS, Encoding.Default);
                 string entRPSS_Long = oSTR.ReadLine();
                 // Only the first three characters of the first line decide the format. An empty
-                // file makes ReadLine return null, and the resulting exception gives false.
+                // file makes ReadLine return null, and the resulting exception gives false after
+                // the file is closed.
                 string entRPSS_Court = entRPSS_Long.Substring(0, 3);
                 bool bFormat = false;
                 
@@ -116,6 +118,7 @@ namespace Etapes
                     if (entRPSS_Court == formatAccepte)
                     {
                         // The method returns true as soon as one accepted format matches.
+                        oSTR.Close();
                         return true;
                     }
                 }
@@ -124,6 +127,7 @@ namespace Etapes
             }
             catch
             {
+                if (oSTR != null) oSTR.Close();
                 retour = false;
             }
             return retour;
@@ -795,15 +799,18 @@ namespace Etapes
                 }
                 catch
                 {
+                    oSTR.Close();
                     return false;
                 }
 
+                bool bFinessValide = reg.IsMatch(val_FINESS);
                 //Maintenant qu'on sait que c'est bon on stocke le paramètre FINESS dans paprica.ini
                 //car l'utilisateur n'aura plus jamais à le saisir par la suite
-                ChangeParam("Finess", val_FINESS);
+                if (bFinessValide)
+                    ChangeParam("Finess", val_FINESS);
 
                 oSTR.Close();
-                return reg.IsMatch(val_FINESS);
+                return bFinessValide;
             }
             catch
             {
