@@ -48,8 +48,8 @@ namespace HAD
                     return false;
                 else
                 {
-                    // The reader is closed only on the success path, so a parse error returns
-                    // false with the file handle still open.
+                    // The reader is closed on both paths, so a parse error returns false
+                    // without keeping the file handle open.
                     XmlTextReader r = new XmlTextReader(fic[0].FullName);
 
                     try
@@ -68,6 +68,7 @@ namespace HAD
                     }
                     catch
                     {
+                        r.Close();
                         return false;
                     }
                 }
@@ -109,14 +110,14 @@ namespace HAD
             try
             {
                 // Any failure in the signature calculation, such as a missing file, is rethrown
-                // with a fixed prefix before the original message. The inner exception passed on
-                // is the original's inner exception, not the original itself.
+                // with a fixed prefix before the original message, and the original as inner
+                // exception.
                 return UtilPOP.ControlIntegrite.CalculVersion(nomFic);
 
             }
             catch (Exception e)
             {
-                throw new Exception("Signature CNAM erronée" + Environment.NewLine + e.Message, e.InnerException);
+                throw new Exception("Signature CNAM erronée" + Environment.NewLine + e.Message, e);
             }
             finally
             {
