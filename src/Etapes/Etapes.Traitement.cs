@@ -229,16 +229,16 @@ namespace Etapes
             {
                 strb.Append(fichEnt.ReadLine());
                 //Le numero de sequence FA est remplacé par NumSej avec le NumSéq pour ano-Hosp
-                zoneNumFA = strb.ToString().Substring(3, 9);
-                zoneNumSej = strb.ToString().Substring(12, 9);
+                zoneNumFA = strb.ToString().Substring(Constantes.FormatRPSS.numeroFinessPos, Constantes.FormatRPSS.numeroFinessLng);
+                zoneNumSej = strb.ToString().Substring(Constantes.FormatRPSS.numeroFinessGeoPos, Constantes.FormatRPSS.numeroFinessGeoLng);
                 // Reading stops at the first blank line or at end of file, because ReadLine then
                 // returns null and the builder stays empty. Any lines after a blank line are
                 // ignored.
                 while (strb.ToString().Trim() != "")
                 {
                     //récupération des zones pour SRAPSS
-                    sous_chaineFA.Append(strb.ToString().Substring(41, 20));
-                    sous_chaineSej.Append(strb.ToString().Substring(85, 8));
+                    sous_chaineFA.Append(strb.ToString().Substring(Constantes.FormatRPSS.numeroSejourPos, Constantes.FormatRPSS.numeroSejourLng));
+                    sous_chaineSej.Append(strb.ToString().Substring(Constantes.FormatRPSS.dateEntreePos, Constantes.FormatRPSS.dateEntreeLng));
                     fichierSortieSRAPSS.WriteLine(sous_chaineFA.ToString() + sous_chaineSej.ToString() + zoneNumFA + zoneNumSej);
                     //récupération des zones pour HOSPMSI
                     fichierSortieHosp.WriteLine(sous_chaineFA.ToString() + sous_chaineFA.ToString());
@@ -793,9 +793,9 @@ namespace Etapes
                     // If both flags are set, the OQN position (offset 12) overwrites the DGF
                     // position (offset 3).
                     if (bDGF)
-                        val_FINESS = entRPSS_Long.Substring(3, 9);
+                        val_FINESS = entRPSS_Long.Substring(Constantes.FormatRPSS.numeroFinessPos, Constantes.FormatRPSS.numeroFinessLng);
                     if (bOQN)
-                        val_FINESS = entRPSS_Long.Substring(12, 9);
+                        val_FINESS = entRPSS_Long.Substring(Constantes.FormatRPSS.numeroFinessGeoPos, Constantes.FormatRPSS.numeroFinessGeoLng);
                 }
                 catch
                 {
