@@ -221,32 +221,32 @@ namespace Etapes
             StreamWriter fichierSortieSRAPSS = new StreamWriter(sFicSortSRAPSS, false, Encoding.Default);
             StreamWriter fichierSortieHosp = new StreamWriter(sFicSortHosp, false, Encoding.Default);
             StringBuilder strb = new StringBuilder();
-            string zoneNumFA;
-            string zoneNumSej;
-            StringBuilder sous_chaineFA = new StringBuilder();
-            StringBuilder sous_chaineSej = new StringBuilder();
+            string zoneFiness;
+            string zoneFinessGeo;
+            StringBuilder sous_chaineNumSejour = new StringBuilder();
+            StringBuilder sous_chaineDateEntree = new StringBuilder();
             try
             {
                 strb.Append(fichEnt.ReadLine());
                 //Le numero de sequence FA est remplacé par NumSej avec le NumSéq pour ano-Hosp
-                zoneNumFA = strb.ToString().Substring(Constantes.FormatRPSS.numeroFinessPos, Constantes.FormatRPSS.numeroFinessLng);
-                zoneNumSej = strb.ToString().Substring(Constantes.FormatRPSS.numeroFinessGeoPos, Constantes.FormatRPSS.numeroFinessGeoLng);
+                zoneFiness = strb.ToString().Substring(Constantes.FormatRPSS.numeroFinessPos, Constantes.FormatRPSS.numeroFinessLng);
+                zoneFinessGeo = strb.ToString().Substring(Constantes.FormatRPSS.numeroFinessGeoPos, Constantes.FormatRPSS.numeroFinessGeoLng);
                 // Reading stops at the first blank line or at end of file, because ReadLine then
                 // returns null and the builder stays empty. Any lines after a blank line are
                 // ignored.
                 while (strb.ToString().Trim() != "")
                 {
                     //récupération des zones pour SRAPSS
-                    sous_chaineFA.Append(strb.ToString().Substring(Constantes.FormatRPSS.numeroSejourPos, Constantes.FormatRPSS.numeroSejourLng));
-                    sous_chaineSej.Append(strb.ToString().Substring(Constantes.FormatRPSS.dateEntreePos, Constantes.FormatRPSS.dateEntreeLng));
-                    fichierSortieSRAPSS.WriteLine(sous_chaineFA.ToString() + sous_chaineSej.ToString() + zoneNumFA + zoneNumSej);
+                    sous_chaineNumSejour.Append(strb.ToString().Substring(Constantes.FormatRPSS.numeroSejourPos, Constantes.FormatRPSS.numeroSejourLng));
+                    sous_chaineDateEntree.Append(strb.ToString().Substring(Constantes.FormatRPSS.dateEntreePos, Constantes.FormatRPSS.dateEntreeLng));
+                    fichierSortieSRAPSS.WriteLine(sous_chaineNumSejour.ToString() + sous_chaineDateEntree.ToString() + zoneFiness + zoneFinessGeo);
                     //récupération des zones pour HOSPMSI
-                    fichierSortieHosp.WriteLine(sous_chaineFA.ToString() + sous_chaineFA.ToString());
+                    fichierSortieHosp.WriteLine(sous_chaineNumSejour.ToString() + sous_chaineNumSejour.ToString());
                     // The three builders are emptied before the next read. Without this, each line
                     // would carry over the zones of the previous lines.
                     strb.Remove(0, strb.Length);
-                    sous_chaineFA.Remove(0, sous_chaineFA.Length);
-                    sous_chaineSej.Remove(0, sous_chaineSej.Length);
+                    sous_chaineNumSejour.Remove(0, sous_chaineNumSejour.Length);
+                    sous_chaineDateEntree.Remove(0, sous_chaineDateEntree.Length);
                     strb.Append(fichEnt.ReadLine());
                 }
             }
@@ -854,19 +854,19 @@ namespace Etapes
 
             ulong u_nbeBloq = 0, u_nbeNonBloq = 0, u_nbeLignes = 0;
 
-            QUATEVIA.API.PP.UTILS.Any2ansi oUtilUtil = new QUATEVIA.API.PP.UTILS.Any2ansi();
-            QUATEVIA.API.PP.HAD.PAPRICA.CtlRPSS mageEpur = new QUATEVIA.API.PP.HAD.PAPRICA.CtlRPSS();
+            QUATEVIA.API.PP.UTILS.Any2ansi oAny2ansi = new QUATEVIA.API.PP.UTILS.Any2ansi();
+            QUATEVIA.API.PP.HAD.PAPRICA.CtlRPSS oCtlRPSS = new QUATEVIA.API.PP.HAD.PAPRICA.CtlRPSS();
 
             string sFicEpur = wksPath + @"\fic_sortie.txt";
             string finCorrec_ano_Hosp = wksPath + @"\fic_entree.bis.txt"; // utilisé pour le tri ano-Hosp
 
             try
             {
-                mageEpur.ctlCoherRPSS(fiF.FullName, sFicEpur, Application.StartupPath + @"\wks\LignefichierErr.log.txt",
+                oCtlRPSS.ctlCoherRPSS(fiF.FullName, sFicEpur, Application.StartupPath + @"\wks\LignefichierErr.log.txt",
                 finess, exDGF, exOQN, periode, annee, out u_nbeBloq, out u_nbeNonBloq, out u_nbeLignes);
 
                 // The any2ansi output fic_entree.bis.txt is the input that CreaFicTriEntree sorts.
-                oUtilUtil.any2ansi(sFicEpur, finCorrec_ano_Hosp);
+                oAny2ansi.any2ansi(sFicEpur, finCorrec_ano_Hosp);
             }
             catch (Exception ex)
             {
