@@ -110,7 +110,6 @@ namespace Etapes
                 // file makes ReadLine return null, and the resulting exception gives false after
                 // the file is closed.
                 string entRPSS_Court = entRPSS_Long.Substring(0, 3);
-                bool bFormat = false;
                 
                 // Vérification du type de formulaire
                 foreach (string formatAccepte in Constantes.Globales.formatsAcceptes)
@@ -123,7 +122,7 @@ namespace Etapes
                     }
                 }
                 oSTR.Close();
-                retour = bFormat;
+                retour = false;
             }
             catch
             {
@@ -364,14 +363,11 @@ namespace Etapes
         /// </summary>
         public string FusionAnopHospp(string sPath, string fichierLog, string fichierErr)
         {
-            string retour = "";
             //Création du rapport
 
             Utilite.Util.FusionAnohHospp(fichierLog);
             Utilite.Util.FusionAnohHospp(fichierErr);
-            retour = HAD.AppelDllExternes.AppEtap1(appPath, sPath, fichierErr);
-
-            return retour;
+            return HAD.AppelDllExternes.AppEtap1(appPath, sPath, fichierErr);
         }
         public bool TraiteFichiersComplementaires(string sNomTt, string fichierMedicament, string finess, string annee, string periode)
         {
@@ -399,7 +395,6 @@ namespace Etapes
                         QUATEVIA.API.PP.GENRSA.CFichComp fichComp = new QUATEVIA.API.PP.GENRSA.CFichComp(sCnxStr);
 
                         ////fichier entrée correspondance
-                        string appPath = System.Windows.Forms.Application.StartupPath;
                         string sFileIn = appPath + @"\fichComp\noSejourNoSeq.txt";
                         string sFileFmt = appPath + @"\sys\fmt\nosej_noseq.fmt";
                         string sTmpPath = appPath + @"\fichComp\Out\";
@@ -828,20 +823,20 @@ namespace Etapes
             string[] file = Directory.GetFiles(sPath, "etape1.log");
             if (file.Length != 0)
             {
-                Utilite.Util.CopieFichier(file[0].ToString(), oIni.IniReadValue("PAPRICA", "FicanoLog"));
+                Utilite.Util.CopieFichier(file[0], oIni.IniReadValue("PAPRICA", "FicanoLog"));
             }
 
             file = Directory.GetFiles(sPath, "etape1.err");
             if (file.Length != 0)
             {
-                Utilite.Util.CopieFichier(file[0].ToString(), oIni.IniReadValue("PAPRICA", "FicanoErr"));
+                Utilite.Util.CopieFichier(file[0], oIni.IniReadValue("PAPRICA", "FicanoErr"));
             }
 
 
             file = Directory.GetFiles(sPath, "*.ano");
             if (file.Length != 0)
             {
-                Utilite.Util.CopieFichier(file[0].ToString(), oIni.IniReadValue("PAPRICA", "Ficano"));
+                Utilite.Util.CopieFichier(file[0], oIni.IniReadValue("PAPRICA", "Ficano"));
             }
         }
 
@@ -881,7 +876,7 @@ namespace Etapes
                 return -1;
             }
 
-            return (long)(u_nbeNonBloq);
+            return (long)u_nbeNonBloq;
 
         }
 
@@ -1109,7 +1104,7 @@ namespace Etapes
             if (HAD.AppelDllExternes.goTrific(sPath + @"\fich2.ssp", out uNbEnrOut1, out uNbEnrOut) != 0) return false;
 
             // Ajoute des infos pour ano-pmsi
-            Utilite.Util.NbEnrTtAnoPmsi(fichierLog, (decimal)uNbEnrIn, (decimal)uNbEnrOut2, (decimal)uNbEnrOut1, (decimal)uNbEnrOut);
+            Utilite.Util.NbEnrTtAnoPmsi(fichierLog, uNbEnrIn, uNbEnrOut2, uNbEnrOut1, uNbEnrOut);
             if (uNbEnrOut == 0) Utilite.Util.ResPafichierErreur(fichierErr);
 
             return true;

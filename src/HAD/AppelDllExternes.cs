@@ -31,9 +31,7 @@ namespace HAD
 		// Déclaration de la méthode d'appel Genere_rapss
 		static int goGenere_rapss(string ficIni,string sdatedeb,string sdatefin)
 		{
-			int jRes=genere_rapss(ficIni,sdatedeb,sdatefin);
-	
-		return jRes;
+			return genere_rapss(ficIni,sdatedeb,sdatefin);
 		}
 
 		// Déclaration de la méthode d'appel Etape 1
@@ -65,11 +63,9 @@ namespace HAD
 		// Appel de la DLL Genere_RAPSS
 		public static int AppGenrapss( string sAppDir, string sDateDeb ,string sDateFin)
 		{
-			int resultat;
 			try
 			{
-				resultat = goGenere_rapss( sAppDir + @"\paprica.ini", sDateDeb, sDateFin );
-				return resultat;
+				return goGenere_rapss( sAppDir + @"\paprica.ini", sDateDeb, sDateFin );
 			}
 			catch
 			{

@@ -257,7 +257,7 @@ namespace HAD
 		private void InitializeMyLinkLabel()
 		{
 			string mail = "", mes = "", site = "";
-			string path=Application.ExecutablePath.ToString();
+			string path=Application.ExecutablePath;
 			FileInfo fi = new FileInfo(path);
 			DirectoryInfo dir = new DirectoryInfo(fi.DirectoryName + "\\sys");
 

@@ -37,7 +37,7 @@ namespace Ini
 			// default.
 			StringBuilder temp = new StringBuilder(255);
 			
-			int i = GetPrivateProfileString(Section,Key,"",temp, 255, this.path);
+			GetPrivateProfileString(Section,Key,"",temp, 255, this.path);
 			
 			return temp.ToString();
 
