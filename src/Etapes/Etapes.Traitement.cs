@@ -101,7 +101,6 @@ namespace Etapes
         public bool ControleFormatFichierRPSS(string sPathFicRPSS)
         {
             StreamReader oSTR = null;
-            bool retour;
             try
             {
                 oSTR = new StreamReader(sPathFicRPSS, Encoding.Default);
@@ -122,14 +121,12 @@ namespace Etapes
                     }
                 }
                 oSTR.Close();
-                retour = false;
             }
             catch
             {
                 if (oSTR != null) oSTR.Close();
-                retour = false;
             }
-            return retour;
+            return false;
 
         }
 
